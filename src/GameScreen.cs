@@ -283,7 +283,11 @@ public class GameScreen : MonoBehaviour,
 			target.CountDown ();
 			UpdateTargetLabel();
 		}
-		InputOnRealDevice ();
+		if (Application.isEditor) {
+			InputOnEditor ();
+		} else {
+			InputOnRealDevice ();
+		}
 		if (Input.GetKeyDown (KeyCode.Escape)) {
 			PauseGame ();
 		} else if (Input.GetKeyDown (KeyCode.P)) {

@@ -1,0 +1,4 @@
+public class FinishScreen {
+	public static int kill;
+	public static bool isWin;
+}

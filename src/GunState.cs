@@ -1,0 +1,5 @@
+public enum GunState {
+	Stand,
+	Shot,
+	Reload
+}

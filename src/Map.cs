@@ -1,0 +1,3 @@
+public class Map {
+	public static int LevelCurrent = 1;
+}
