@@ -60,7 +60,7 @@ public class Program {
 			return;
 		}
 		FieldInfo field = typeof (GameScreen).Assembly.GetType (parts [0])?.GetField (parts [1]);
-		if (field == null || field.IsLiteral) {
+		if (field == null) {
 			throw new FormatException (name);
 		}
 		field.SetValue (null, value);
@@ -68,14 +68,11 @@ public class Program {
 
 	public static string Show (GameScreen screen) {
 		List<string> shown = new List<string> ();
-		shown.Add ("t " + Time.time.ToString ("0.00"));
-		shown.Add ("gold " + Text (screen.goldLabel));
+		shown.Add ("t " + Time.time.ToString ("0.00") + " | gold " + Text (screen.goldLabel));
 		if (screen.targetLabel.gameObject.activeSelf) {
 			shown.Add ("target " + Text (screen.targetLabel));
 		}
-		shown.Add ("ammo " + Text (screen.bulletCurrentLabel) + " " + Text (screen.bulletReservesLabel));
-		shown.Add ("bombs " + Text (screen.bombItemLabel) + " health " + Text (screen.healthItemLabel));
-		shown.Add ("hp " + Percent (screen.playerHpBar));
+		shown.Add ("ammo " + Text (screen.bulletCurrentLabel) + " " + Text (screen.bulletReservesLabel) + " | bombs " + Text (screen.bombItemLabel) + " health " + Text (screen.healthItemLabel) + " | hp " + Percent (screen.playerHpBar));
 		if (screen.hpBar.gameObject.activeSelf) {
 			shown.Add ("enemy hp " + Percent (screen.hpBar));
 		}
@@ -85,9 +82,7 @@ public class Program {
 		int inHand = Enumerable.Range (0, screen.weapon.transform.childCount).First (i => screen.weapon.transform.GetChild (i).gameObject.activeSelf);
 		shown.Add ("gun " + inHand + " " + (gun == null ? "away" : gun.gunState.ToString ()));
 		Vector3 camera = Camera.main.transform.position;
-		shown.Add ("camera " + camera.x.ToString ("0.00") + "," + camera.y.ToString ("0.00"));
-		shown.Add ("music " + (GameObject.Find ("BgMusic").GetComponent<AudioSource> ().isPlaying ? "playing" : "off"));
-		shown.Add ("ads " + BridgeHelper.asked);
+		shown.Add ("camera " + camera.x.ToString ("0.00") + "," + camera.y.ToString ("0.00") + " | music " + (GameObject.Find ("BgMusic").GetComponent<AudioSource> ().isPlaying ? "playing" : "off") + " | ads " + BridgeHelper.asked);
 		foreach (string shownObject in new string[] { "Help", "Knob", "Headshot", "PauseLayer", "SettingLayer", "Toast" }) {
 			if (GameObject.Find (shownObject) != null) {
 				shown.Add (shownObject.ToLower ());

@@ -72,7 +72,6 @@ public class Scene {
 		screen.target = target.AddComponent<Target> ();
 		screen.enemyLayer = Create ("EnemyLayer", null).AddComponent<EnemyLayer> ();
 		GameObject enemy = Create ("Enemy", null);
-		enemy.AddComponent<SpriteRenderer> ();
 		enemy.AddComponent<BoxCollider2D> ().size = new Vector2 (1, 2);
 		BoxCollider2D head = enemy.AddComponent<BoxCollider2D> ();
 		head.size = new Vector2 (0.6f, 0.6f);
@@ -80,16 +79,13 @@ public class Scene {
 		enemy.AddComponent<Enemy> ().head = head;
 		screen.enemyLayer.enemyPrefabs = Prefab (enemy);
 		GameObject headshot = Create ("Headshot", null);
-		headshot.AddComponent<TextMesh> ().text = "Headshot";
 		headshot.AddComponent<EvmeTo.Actor> ();
 		screen.headshotPrefabs = Prefab (headshot);
 		GameObject bombZombie = Create ("BombZombie", null);
-		bombZombie.AddComponent<SpriteRenderer> ();
 		bombZombie.AddComponent<EvmeTo.Actor> ();
 		bombZombie.AddComponent<BombZombie> ();
 		screen.bombZombiePrefabs = Prefab (bombZombie);
 		GameObject blast = Create ("BombZombieEffect", null);
-		blast.AddComponent<SpriteRenderer> ();
 		screen.bombZombieEffectPrefabs = Prefab (blast);
 		for (int n = 2; n <= 5; n++) {
 			GameObject gun = Create ("Gun" + n, null);

@@ -67,20 +67,20 @@ public class EnemyLayer : MonoBehaviour {
 
 	public void EnemyDead (Enemy enemy) {
 		enemies.Remove (enemy);
-		foreach (IEnemyLayerListener listener in listeners.ToArray ()) {
-			listener.EnemyLayer_EnemyDead (enemy);
-		}
+		Tell (listener => listener.EnemyLayer_EnemyDead (enemy));
 	}
 
 	public void EnemyAttack (Enemy enemy) {
-		foreach (IEnemyLayerListener listener in listeners.ToArray ()) {
-			listener.EnemyLayer_EnemyAttack (enemy);
-		}
+		Tell (listener => listener.EnemyLayer_EnemyAttack (enemy));
 	}
 
 	public void EnemyThrowBomb (Enemy enemy) {
+		Tell (listener => listener.EnemyLayer_EnemyThrowBomb (enemy));
+	}
+
+	void Tell (System.Action<IEnemyLayerListener> message) {
 		foreach (IEnemyLayerListener listener in listeners.ToArray ()) {
-			listener.EnemyLayer_EnemyThrowBomb (enemy);
+			message (listener);
 		}
 	}
 }

@@ -1,6 +1,5 @@
-// Stand-in for the Unity engine: the names that the game's scripts call, and the few calls that a
-// host needs to run them (assets under Resources, touches and keys, frames, an empty scene). Nothing
-// is drawn and no sound is heard.
+// Stand-in for the Unity engine: what the game's scripts call, and what a host needs to run them.
+// Nothing is drawn and no sound is heard.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,27 +13,6 @@ namespace UnityEngine
 		public string name;
 		internal bool destroyed;
 		static List<KeyValuePair<float, Object>> timed = new List<KeyValuePair<float, Object>> ();
-
-		// As in Unity, a destroyed object equals null.
-		public static bool operator == (Object a, Object b) {
-			return Alive (a) || Alive (b) ? ReferenceEquals (a, b) : true;
-		}
-
-		public static bool operator != (Object a, Object b) {
-			return !(a == b);
-		}
-
-		public override bool Equals (object other) {
-			return base.Equals (other);
-		}
-
-		public override int GetHashCode () {
-			return base.GetHashCode ();
-		}
-
-		static bool Alive (Object o) {
-			return !ReferenceEquals (o, null) && !o.destroyed;
-		}
 
 		public static Object Instantiate (Object original) {
 			Dictionary<Object, Object> copies = new Dictionary<Object, Object> ();
@@ -91,12 +69,8 @@ namespace UnityEngine
 				timed.Add (new KeyValuePair<float, Object> (Time.time + t, obj));
 				return;
 			}
-			obj.destroyed = true;
-			GameObject gameObject = obj as GameObject;
-			if (ReferenceEquals (gameObject, null)) {
-				((Component)obj).gameObject.components.Remove ((Component)obj);
-				return;
-			}
+			GameObject gameObject = (GameObject)obj;
+			gameObject.destroyed = true;
 			gameObject.transform.parent = null;
 			gameObject.Remove ();
 		}
@@ -210,7 +184,6 @@ namespace UnityEngine
 		public Transform parent {
 			get { return parentTransform; }
 			set {
-				Vector3 kept = position;
 				if (parentTransform != null) {
 					parentTransform.children.Remove (this);
 				}
@@ -218,7 +191,6 @@ namespace UnityEngine
 				if (value != null) {
 					value.children.Add (this);
 				}
-				position = kept;
 			}
 		}
 
@@ -243,7 +215,7 @@ namespace UnityEngine
 		internal bool started;
 
 		public bool isActiveAndEnabled {
-			get { return enabled && !destroyed && gameObject.activeInHierarchy; }
+			get { return enabled && !gameObject.destroyed && gameObject.activeInHierarchy; }
 		}
 
 		public static void print (object message) {
@@ -330,11 +302,10 @@ namespace UnityEngine
 		}
 
 		static void Send (string message, Collider2D a, Collider2D b) {
-			foreach (MonoBehaviour behaviour in a.gameObject.components.OfType<MonoBehaviour> ().ToArray ()) {
-				behaviour.Call (message, b);
-			}
-			foreach (MonoBehaviour behaviour in b.gameObject.components.OfType<MonoBehaviour> ().ToArray ()) {
-				behaviour.Call (message, a);
+			foreach ((Collider2D self, Collider2D other) in new[] { (a, b), (b, a) }) {
+				foreach (MonoBehaviour behaviour in self.gameObject.components.OfType<MonoBehaviour> ().ToArray ()) {
+					behaviour.Call (message, other);
+				}
 			}
 		}
 	}
@@ -424,7 +395,7 @@ namespace UnityEngine
 		}
 
 		public static int Range (int min, int max) {
-			return min < max ? random.Next (min, max) : min;
+			return random.Next (min, max);
 		}
 
 		public static float Range (float min, float max) {
@@ -580,7 +551,7 @@ namespace UnityEngine
 
 	// The mouse is simulated from the first touch, as Unity does on a touch screen.
 	public static class Input {
-		static List<Touch> touches = new List<Touch> ();
+		internal static List<Touch> touches = new List<Touch> ();
 		static Vector3 lastMouse;
 		static KeyCode? key;
 
@@ -641,11 +612,6 @@ namespace UnityEngine
 			}
 			key = null;
 		}
-
-		internal static void Clear () {
-			touches.Clear ();
-			key = null;
-		}
 	}
 
 	public static class Application {
@@ -667,10 +633,9 @@ namespace UnityEngine
 			foreach (GameObject o in GameObject.scene.ToArray ()) {
 				Object.Destroy (o);
 			}
-			Camera.main = null;
 			Time.time = 0;
 			Time.timeScale = 1;
-			Input.Clear ();
+			Input.touches.Clear ();
 			loadedLevelName = capturedScreenshot = null;
 		}
 

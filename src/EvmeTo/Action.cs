@@ -27,7 +27,6 @@ namespace EvmeTo
 	// A duration of 0 ends at once.
 	public abstract class TemporalAction : Action {
 		float duration, time;
-		bool began;
 		Interpolation interpolation;
 
 		protected TemporalAction (float duration, Interpolation interpolation) {
@@ -36,8 +35,7 @@ namespace EvmeTo
 		}
 
 		public override bool act (Actor actor, float delta) {
-			if (!began) {
-				began = true;
+			if (time == 0) {
 				begin (actor);
 			}
 			time += delta;
