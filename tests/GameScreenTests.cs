@@ -191,8 +191,10 @@ public class GameScreenTests {
 
 	[Fact]
 	public void EndlessModeHidesTheTargetAndGoesOnToTheNextLevel () {
-		Play ("set Attr.mode 2", "set Map.LevelCurrent 30", "wait 2.1");
+		Play ("set Attr.mode 2", "set Map.LevelCurrent 30", "wait 0.1");
 		Assert.DoesNotContain ("target", Program.Show (screen));
+		Assert.Null (GameObject.Find ("TargetIntro"));
+		Type ("wait 2");
 		screen.target.Zombies = 1;
 		screen.enemyLayer.HitEnemies (1000);
 		Assert.Equal (1, Map.LevelCurrent);
