@@ -1,6 +1,6 @@
 // What the shop sold for this game, and what one health pack heals.
 public class ItemInfo {
-	public const int Hp = 30;
+	public static int Hp = 30;
 	public static int Armor, Hp_Counter, Bomb_Counter, Bullet, Damage;
 
 	public static void Reset () {
