@@ -312,16 +312,12 @@ public class GameScreen : MonoBehaviour,
 					} else if (bulletCurrent <= 0) {
 						bulletCurrent = 0;
 						if (bulletReserves > 0) {
-							SoundManager.PlaySound("gun_reload");
-							gun.setState (GunState.Reload);
 							UpdateReload ();
 						}
 					}
 				} else if (reloadRect.Contains (pos)) {
 					SoundManager.PlayButtonSound();
 					if (bulletReserves > 0 && bulletCurrent < gun.Bullet) {
-						SoundManager.PlaySound("gun_reload");
-						gun.setState (GunState.Reload);
 						UpdateReload ();
 					}
 				} else if (bulletRect.Contains (pos)) {
@@ -448,16 +444,12 @@ public class GameScreen : MonoBehaviour,
 				} else if (bulletCurrent <= 0) {
 					bulletCurrent = 0;
 					if (bulletReserves > 0) {
-						SoundManager.PlaySound("gun_reload");
-						gun.setState (GunState.Reload);
 						UpdateReload ();
 					}
 				}
 			} else if (reloadRect.Contains (pos)) {
 				SoundManager.PlayButtonSound();
 				if (bulletReserves > 0 && bulletCurrent < gun.Bullet) {
-					SoundManager.PlaySound("gun_reload");
-					gun.setState (GunState.Reload);
 					UpdateReload ();
 				}
 			} else if (bulletRect.Contains (pos)) {
