@@ -61,8 +61,7 @@ public class GameScreen : MonoBehaviour,
 	int helpCounter;
 
 	void Awake() {
-		GameObject obj = new GameObject("BgMusic");
-		BgMusic = obj.AddComponent<AudioSource>();
+		BgMusic = new GameObject("BgMusic").AddComponent<AudioSource>();
 		// The int overload of Random.Range excludes the upper bound, so this picks map1 to map3.
 		// The music is only played later, in Target_Finish or from settings.
 		BgMusic.clip = Resources.Load<AudioClip>("Musics/map" + UnityEngine.Random.Range(1, 4));
@@ -115,7 +114,7 @@ public class GameScreen : MonoBehaviour,
 
 		helpCounter = Data.GetData("help");
 		// The hint shows while the stored help counter is at most 3, and the first touch hides it.
-		help.SetActive((helpCounter <= 3) ? true : false);
+		help.SetActive(helpCounter <= 3);
 
 		SoundManager.PlaySound("gogogo");
 	}
@@ -195,14 +194,14 @@ public class GameScreen : MonoBehaviour,
 		// This adds ItemInfo.Bullet percent to the magazine size, truncated. With 30 bullets and a
 		// 20% bonus the magazine holds 36.
 		equipGun.Bullet += equipGun.Bullet * ItemInfo.Bullet / 100;
-		equipGun.DamageMin = (int)gunInfo.DamageMin;
+		equipGun.DamageMin = gunInfo.DamageMin;
 		// Each upgrade level above 1 adds 15% and the armor-shop item adds ItemInfo.Damage
 		// percent, both truncated by integer division. With DamageMin 20, upgrade 3 and Damage 10,
 		// that is 20 + 6 + 2 = 28. At upgrade 1 nothing is added.
 		int add1 = equipGun.DamageMin * (upgrade - 1) * 15 / 100;
 		int add2 = equipGun.DamageMin * ItemInfo.Damage / 100;
 		equipGun.DamageMin += add1 + add2;
-		equipGun.DamageMax = (int)gunInfo.DamageMax;
+		equipGun.DamageMax = gunInfo.DamageMax;
 		int add3 = equipGun.DamageMax * (upgrade - 1) * 15 / 100;
 		int add4 = equipGun.DamageMax * ItemInfo.Damage / 100;
 		equipGun.DamageMax += add3 + add4;
@@ -230,8 +229,8 @@ public class GameScreen : MonoBehaviour,
 		pistol.shotRate = 0.3f;
 		pistol.Damage = 30.0f;
 		pistol.Bullet = gunInfo.Bullet;
-		pistol.DamageMin = (int)gunInfo.DamageMin;
-		pistol.DamageMax = (int)gunInfo.DamageMax;
+		pistol.DamageMin = gunInfo.DamageMin;
+		pistol.DamageMax = gunInfo.DamageMax;
 		pistol.CostBullet = gunInfo.CostBullet;
 		pistol.BulletSaved = Data.GetData ("bullet" + 0);
 		pistol.initBullets ();
@@ -365,7 +364,7 @@ public class GameScreen : MonoBehaviour,
 						if (playerHp < hp) {
 							playerHp = hp;
 						}
-						playerHpBar.setHpPercentPlayer ((float)hp / playerHp);
+						playerHpBar.setHpPercentPlayer (hp / playerHp);
 						UpdateItemLabels();
 					} else {
 						SoundManager.PlayButtonSound();
@@ -491,7 +490,7 @@ public class GameScreen : MonoBehaviour,
 					if (playerHp < hp) {
 						playerHp = hp;
 					}
-					playerHpBar.setHpPercentPlayer ((float)hp / playerHp);
+					playerHpBar.setHpPercentPlayer (hp / playerHp);
 					UpdateItemLabels();
 				} else {
 					SoundManager.PlayButtonSound();
