@@ -198,13 +198,13 @@ public class GameScreen : MonoBehaviour,
 		// Each upgrade level above 1 adds 15% and the armor-shop item adds ItemInfo.Damage
 		// percent, both truncated by integer division. With DamageMin 20, upgrade 3 and Damage 10,
 		// that is 20 + 6 + 2 = 28. At upgrade 1 nothing is added.
-		int add1 = equipGun.DamageMin * (upgrade - 1) * 15 / 100;
-		int add2 = equipGun.DamageMin * ItemInfo.Damage / 100;
-		equipGun.DamageMin += add1 + add2;
+		int upgradeMin = equipGun.DamageMin * (upgrade - 1) * 15 / 100;
+		int itemMin = equipGun.DamageMin * ItemInfo.Damage / 100;
+		equipGun.DamageMin += upgradeMin + itemMin;
 		equipGun.DamageMax = gunInfo.DamageMax;
-		int add3 = equipGun.DamageMax * (upgrade - 1) * 15 / 100;
-		int add4 = equipGun.DamageMax * ItemInfo.Damage / 100;
-		equipGun.DamageMax += add3 + add4;
+		int upgradeMax = equipGun.DamageMax * (upgrade - 1) * 15 / 100;
+		int itemMax = equipGun.DamageMax * ItemInfo.Damage / 100;
+		equipGun.DamageMax += upgradeMax + itemMax;
 		equipGun.CostBullet = gunInfo.CostBullet;
 		equipGun.BulletSaved = Data.GetData ("bullet" + gunId);
 		equipGun.initBullets ();
@@ -395,12 +395,12 @@ public class GameScreen : MonoBehaviour,
 					) {
 
 				} else if (mainRect.Contains (pos) && touch.fingerId != shotFingerId) {
-					Vector3 mouse = Camera.main.transform.position;
+					Vector3 cameraPosition = Camera.main.transform.position;
 					// One pixel of finger movement moves the camera 0.04 world units, so a 50 px
 					// swipe moves it 2 units. The result is clamped to x ±5.9 and y ±2.5.
-					mouse += new Vector3(touch.deltaPosition.x, touch.deltaPosition.y, 0) * 0.04f;
-					mouse = new Vector3(Mathf.Clamp(mouse.x, -5.9f, 5.9f), Mathf.Clamp(mouse.y, -2.5f, 2.5f), mouse.z);
-					Camera.main.transform.position = mouse;
+					cameraPosition += new Vector3(touch.deltaPosition.x, touch.deltaPosition.y, 0) * 0.04f;
+					cameraPosition = new Vector3(Mathf.Clamp(cameraPosition.x, -5.9f, 5.9f), Mathf.Clamp(cameraPosition.y, -2.5f, 2.5f), cameraPosition.z);
+					Camera.main.transform.position = cameraPosition;
 					knobTransform.gameObject.SetActive (true);
 					knobTransform.position = new Vector3 (pos.x, pos.y, knobTransform.position.z);
 				} else if (touch.fingerId == shotFingerId && !shotRect.Contains (pos)) {
@@ -520,12 +520,12 @@ public class GameScreen : MonoBehaviour,
 			) {
 
 			} else if (mainRect.Contains (pos)) {
-				Vector3 mouose = Input.mousePosition;
-				Vector3 mouse = Camera.main.transform.position;
-				mouse += (mouose - touchDown) * 0.02f;
-				mouse = new Vector3(Mathf.Clamp(mouse.x, -5.9f, 5.9f), Mathf.Clamp(mouse.y, -2.5f, 2.5f), mouse.z);
-				Camera.main.transform.position = mouse;
-				touchDown = mouose;
+				Vector3 mousePosition = Input.mousePosition;
+				Vector3 cameraPosition = Camera.main.transform.position;
+				cameraPosition += (mousePosition - touchDown) * 0.02f;
+				cameraPosition = new Vector3(Mathf.Clamp(cameraPosition.x, -5.9f, 5.9f), Mathf.Clamp(cameraPosition.y, -2.5f, 2.5f), cameraPosition.z);
+				Camera.main.transform.position = cameraPosition;
+				touchDown = mousePosition;
 				knobTransform.gameObject.SetActive (true);
 				knobTransform.position = new Vector3 (pos.x, pos.y, knobTransform.position.z);
 			}
